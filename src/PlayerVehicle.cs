@@ -56,6 +56,7 @@ public class PlayerVehicle : MonoBehaviour {
 
 		soundTimer = LOOP_SOUND_TIME;
 		playingSound = false;
+		audioSource = audio;
 	}
 
 	void Update () 
